@@ -68,8 +68,10 @@ namespace GHN_AT_PROG_CLI
             try
             {
                 string readString = Console.ReadLine();
-                // An empty line is skipped without output. A null from ReadLine at end of input
-                // throws on Split and is reported as an invalid command.
+                // At the end of input ReadLine returns null and the CLI ends. An empty line is
+                // skipped without output.
+                if (readString == null)
+                    return;
                 if (readString != "")
                 {
                     // Splitting on single spaces keeps empty tokens, so two spaces in a row change
@@ -83,7 +85,7 @@ namespace GHN_AT_PROG_CLI
                 Console.WriteLine(errorDict[(int)DLL_LIB.ErrorCode.ERR_INVALID_COMMAND]);
             }
             // ShowPrompt calls itself after every command instead of looping, so each line typed
-            // adds a stack frame; the console only stops when the process is ended.
+            // adds a stack frame; the console stops at the end of input.
             ShowPrompt();
         }
         static void ReadCommand(string[] readString)
@@ -483,11 +485,10 @@ namespace GHN_AT_PROG_CLI
                 else if (Regex.IsMatch(channelNums, @"[\,]"))
                 {
                     splitString = channelNums.Split(',');
-                    // Only the first two items of a comma group are used, so "1,2,3" sets channels
-                    // 1 and 2. A single item followed by a comma fails to parse and sets the error
-                    // code.
-                    channelNumList.Add(int.Parse(splitString[0]));
-                    channelNumList.Add(int.Parse(splitString[1]));
+                    // Each item of a comma group is used, so "1,2,3" sets channels 1, 2 and 3. A
+                    // single item followed by a comma fails to parse and sets the error code.
+                    foreach (string channelNum in splitString)
+                        channelNumList.Add(int.Parse(channelNum));
                 }
                     //ChannelNums - single number
                 else
