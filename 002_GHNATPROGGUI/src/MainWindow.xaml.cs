@@ -281,7 +281,7 @@ namespace GHN_AT_PROG_GUI
                         string[] deviceAtten = comboInfo.Name.ToString().Split('_');
                         
                         // The device is addressed by the user ID stored for that panel by the last
-                        // refresh, not by what the label currently shows.
+                        // refresh or successful Edit, not by what the label currently shows.
                         List<string> sn = new List<string> { SerialNumHeader[Int32.Parse(deviceAtten[1])] };
                         List<int> ch = new List<int> { Int32.Parse(deviceAtten[2]) };
                         // Items are boxed ints, so ToString gives a plain number such as "25".
@@ -539,6 +539,7 @@ namespace GHN_AT_PROG_GUI
                         {
                             // The label changes only after the device accepted the new ID.
                             tbDeviceNameObj.Text = "Device# " + newUserID;
+                            SerialNumHeader[Int32.Parse(btnClickTag[1])] = newUserID;
                             OnSucessReceived();
                             return;
                         }
