@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -121,6 +122,8 @@ namespace GHN_AT_PROG_TEST
             Devices.Create();
 
             Assert.Matches(@"show version Successful\n \nVersion: \d+\.\d+\.\d+\n", RunCli("show version"));
+            // A long session, here 300,000 empty lines first, does not run the prompt out of stack
+            Assert.Matches(@"show version Successful\n \nVersion: ", RunCli(Enumerable.Repeat("", 300000).Append("show version")));
         }
 
         [Fact]

@@ -63,30 +63,32 @@ namespace GHN_AT_PROG_CLI
         }
         static void ShowPrompt()
         {
-            Console.Write("Melvavan ATT-PROG-3>");
-
-            try
+            // ShowPrompt loops, one command a turn, so a long session adds no stack frames; the
+            // console stops at the end of input.
+            while (true)
             {
-                string readString = Console.ReadLine();
-                // At the end of input ReadLine returns null and the CLI ends. An empty line is
-                // skipped without output.
-                if (readString == null)
-                    return;
-                if (readString != "")
+                Console.Write("Melvavan ATT-PROG-3>");
+
+                try
                 {
-                    // Splitting on single spaces keeps empty tokens, so two spaces in a row change
-                    // the argument count and the command falls through to the invalid-command
-                    // branch.
-                    ReadCommand(readString.Split(' '));
+                    string readString = Console.ReadLine();
+                    // At the end of input ReadLine returns null and the CLI ends. An empty line is
+                    // skipped without output.
+                    if (readString == null)
+                        return;
+                    if (readString != "")
+                    {
+                        // Splitting on single spaces keeps empty tokens, so two spaces in a row change
+                        // the argument count and the command falls through to the invalid-command
+                        // branch.
+                        ReadCommand(readString.Split(' '));
+                    }
+                }
+                catch (Exception)
+                {
+                    Console.WriteLine(errorDict[(int)DLL_LIB.ErrorCode.ERR_INVALID_COMMAND]);
                 }
             }
-            catch (Exception)
-            {
-                Console.WriteLine(errorDict[(int)DLL_LIB.ErrorCode.ERR_INVALID_COMMAND]);
-            }
-            // ShowPrompt calls itself after every command instead of looping, so each line typed
-            // adds a stack frame; the console stops at the end of input.
-            ShowPrompt();
         }
         static void ReadCommand(string[] readString)
         {
