@@ -166,8 +166,8 @@ namespace GHN_AT_PROG_GUI
                 // reports success.
                 if (retValue == DLL_LIB.ErrorCode.OK)
                 {
-                    // SET UI
-                    for (int idx = 0; idx < DeviceCount; idx++)
+                    // SET UI. Only panels 0 to 8 are in the XAML, so devices past the ninth get none.
+                    for (int idx = 0; idx < DeviceCount && idx < MaxDevices; idx++)
                     {
                         TextBlock labelA = this.FindName("tb_" + idx) as TextBlock;
                         TextBlock labelB = this.FindName("tbDeviceName_" + idx) as TextBlock;
@@ -191,8 +191,7 @@ namespace GHN_AT_PROG_GUI
                             CheckBox sfChx = this.FindName("cb_" + idx + "_" + jx) as CheckBox;
                             sfChx.IsEnabled = true;
                         }
-                        // Panel idx is tied to deviceInfo[idx]. Only indices 0 to 8 have panels in
-                        // the XAML.
+                        // Panel idx is tied to deviceInfo[idx].
                         SerialNumHeader[idx] = new string(deviceInfo[idx].userIDNum);
                         labelA.Foreground = Brushes.Black;
 
@@ -263,16 +262,23 @@ namespace GHN_AT_PROG_GUI
         {
             try
             {
-                // Update UI
-                UpdateConsole("Busy");
-
                 // Get command element
                 ComboBox comboInfo = sender as ComboBox;
                 // SelectionChanged also fires when code sets SelectedItem or SelectedIndex, as in
-                // the refresh, the reset to -1 and the rollback below. Only a change made through
-                // an open drop-down sends a command to the device.
-                if (comboInfo.IsDropDownOpen)
+                // the refresh, the reset to -1 and the rollback below. Only a change made by the
+                // user, through an open drop-down or with the keys in the focused closed box, sends
+                // a command to the device.
+                if (comboInfo.IsDropDownOpen || comboInfo.IsKeyboardFocused)
                 {
+                    // Update UI
+                    UpdateConsole("Busy");
+                    // A change made with the keys opens no drop-down, so the selection it replaced
+                    // is recorded here for the rollback.
+                    if (!comboInfo.IsDropDownOpen)
+                    {
+                        System.Collections.IList removedItems = ((SelectionChangedEventArgs)e).RemovedItems;
+                        SelectedAttnValue = removedItems.Count > 0 ? comboInfo.Items.IndexOf(removedItems[0]) : -2;
+                    }
                     // Background priority is below Render, so the "Busy" status is drawn before
                     // the blocking library call runs on the UI thread.
                     this.Dispatcher.BeginInvoke(new Action(() =>
@@ -290,9 +296,11 @@ namespace GHN_AT_PROG_GUI
                         if (retValue != DLL_LIB.ErrorCode.OK)
                         {
                             OnFailReceived();
-                            // Puts back the selection from when the drop-down opened, or clears it
-                            // if there was none, so the box keeps showing the device's last
-                            // confirmed value.
+                            // Puts back the selection from before the change, or clears it if there
+                            // was none, so the box keeps showing the device's last confirmed value.
+                            // The box may still have the focus, so the handler is off meanwhile and
+                            // the rollback sends nothing.
+                            comboInfo.SelectionChanged -= SetAttnSelection_Click;
                             if (SelectedAttnValue != -2)
                             {
                                 comboInfo.SelectedIndex = SelectedAttnValue;
@@ -301,6 +309,7 @@ namespace GHN_AT_PROG_GUI
                             {
                                 comboInfo.SelectedIndex = -1;
                             }
+                            comboInfo.SelectionChanged += SetAttnSelection_Click;
                             return;
                         }
                         OnSucessReceived();
@@ -320,8 +329,8 @@ namespace GHN_AT_PROG_GUI
             {
                 // Update UI
                 UpdateConsole("Busy");
-                // Selections are reset with the drop-downs closed, so these changes send nothing
-                // to the devices.
+                // Selections are reset with the drop-downs closed and the focus on the Refresh
+                // button, so these changes send nothing to the devices.
                 DisableUIElementsAll();
 
                 // Clear UI && Get info
@@ -619,6 +628,10 @@ namespace GHN_AT_PROG_GUI
                 System.Windows.Forms.DialogResult dialogResult = form.ShowDialog();
                 // The text is read back whatever the result. Callers use it only after OK.
                 newUserIDValue = textBox.Text;
+                // Disposing the form releases its controls' handles; its font is released after.
+                System.Drawing.Font formFont = form.Font;
+                form.Dispose();
+                formFont.Dispose();
                 if (dialogResult == System.Windows.Forms.DialogResult.OK)
                 {
                     dialogResultTag = "ok";
