@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GHN_AT_PROG_LIB;
@@ -16,7 +15,7 @@ namespace GHN_AT_PROG_CLI
     class CLI
     {
         static private Regex numberReg = new Regex("^[0-9]+$");
-        static GHN_AT_PROG_LIB.DLL_LIB dllClass = new GHN_AT_PROG_LIB.DLL_LIB();
+        static DLL_LIB dllClass = new DLL_LIB();
 
         static int MaxUserIDNums = 9;
 
@@ -151,8 +150,8 @@ namespace GHN_AT_PROG_CLI
                 if (argLen == 5)
                 {
                     type = readString[1].ToLower();
-                    userIDNums = readString[2].ToString();
-                    channelNums = readString[3].ToString().ToLower();
+                    userIDNums = readString[2];
+                    channelNums = readString[3].ToLower();
 
                     if (type == DLL_LIB.DeviceType.attn.ToString())
                     {
@@ -189,7 +188,7 @@ namespace GHN_AT_PROG_CLI
                     {
                         // The slope state string goes to the library as typed, without
                         // lower-casing or checking; any validation happens there.
-                        slopefilterState = readString[4].ToString();
+                        slopefilterState = readString[4];
 
                         if ((errorCode = GetUserIDNumList(userIDNums, ref userIDNumList)) != DLL_LIB.ErrorCode.ERR_SUCCESS)
                             return errorCode;
@@ -210,8 +209,8 @@ namespace GHN_AT_PROG_CLI
                     readString[1] = readString[1].ToLower();
                     if (readString[1] == DLL_LIB.CommandList.userid.ToString())
                     {
-                        string sUserIDNum = readString[2].ToString();
-                        string sNewUserIDNum = readString[3].ToString();
+                        string sUserIDNum = readString[2];
+                        string sNewUserIDNum = readString[3];
 
                         if ((errorCode = dllClass.SetUserIDNum(sUserIDNum, sNewUserIDNum)) != DLL_LIB.ErrorCode.ERR_SUCCESS)
                             return errorCode;
@@ -246,7 +245,7 @@ namespace GHN_AT_PROG_CLI
                     readString[1] = readString[1].ToLower();
                     if (readString[1] == DLL_LIB.DeviceType.attn.ToString())
                     {
-                        if ((errorCode = GetUserIDNumList(readString[2].ToString(), ref userIDNumList)) != DLL_LIB.ErrorCode.ERR_SUCCESS)
+                        if ((errorCode = GetUserIDNumList(readString[2], ref userIDNumList)) != DLL_LIB.ErrorCode.ERR_SUCCESS)
                             return errorCode;
 
                         if ((errorCode = ShowAttn(userIDNumList, ref resultStr)) != DLL_LIB.ErrorCode.ERR_SUCCESS)
@@ -298,9 +297,6 @@ namespace GHN_AT_PROG_CLI
 
             try
             {
-                List<string> userIDNumList = new List<string>();
-                List<int> channelNumList = new List<int>();
-
                 //refresh
                 if (argLen == 1)
                 {
@@ -326,14 +322,13 @@ namespace GHN_AT_PROG_CLI
             try
             {
                 uint deviceCount = 0;
-                int count = 0;
 
                 if ((errorCode = dllClass.GetDeviceCount(ref deviceCount)) != DLL_LIB.ErrorCode.ERR_SUCCESS)
                     return errorCode;
 
                 // This only compares how many IDs were asked for against how many devices are
                 // connected, so five IDs with three devices fail here before any lookup.
-                if ((long)deviceCount < userIDNumList.Count)
+                if (deviceCount < userIDNumList.Count)
                 {
                     errorCode = DLL_LIB.ErrorCode.ERR_CAN_NOT_FIND_DEV;
                     return errorCode;
@@ -371,8 +366,6 @@ namespace GHN_AT_PROG_CLI
                     if (slopefilterStateDict.Keys.Contains(deviceInfoArg.slopeStateCh3))
                         resultStr += "        SlopeFilter state: " + slopefilterStateDict[deviceInfoArg.slopeStateCh3] + "\n";
                     resultStr += "\n";
-
-                    count++;
                 }
             }
             catch (Exception)
