@@ -37,7 +37,7 @@ namespace GHN_AT_PROG_GUI
                 CreateDropdownOptions();
                 SetFooterVersion();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 OnFailReceived();
                 return;
@@ -55,7 +55,7 @@ namespace GHN_AT_PROG_GUI
                 TextBlock footerTxtBlk = this.FindName("tbFooter") as TextBlock;
                 footerTxtBlk.Text = "www.vendor.example | support@vendor.example | Revision " + currentVersion;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 //ignore
             }
@@ -87,7 +87,7 @@ namespace GHN_AT_PROG_GUI
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 OnFailReceived();
                 return;
@@ -126,11 +126,10 @@ namespace GHN_AT_PROG_GUI
                         sfChx.IsChecked = false;
                         sfChx.Foreground = Brushes.Silver;
                         sfChx.IsEnabled = false;
-                        sfChx.IsEnabled = false;
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 OnFailReceived();
                 return;
@@ -216,7 +215,7 @@ namespace GHN_AT_PROG_GUI
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 retValue = DLL_LIB.ErrorCode.ERROR;
             }
@@ -253,7 +252,7 @@ namespace GHN_AT_PROG_GUI
                     SelectedAttnValue = comboInfo.SelectedIndex;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 OnFailReceived();
             }
@@ -284,7 +283,7 @@ namespace GHN_AT_PROG_GUI
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         // Get command element
-                        string[] deviceAtten = comboInfo.Name.ToString().Split('_');
+                        string[] deviceAtten = comboInfo.Name.Split('_');
                         
                         // The device is addressed by the user ID stored for that panel by the last
                         // refresh or successful Edit, not by what the label currently shows.
@@ -316,7 +315,7 @@ namespace GHN_AT_PROG_GUI
                     }), System.Windows.Threading.DispatcherPriority.Background);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 OnFailReceived();
                 return;
@@ -339,7 +338,7 @@ namespace GHN_AT_PROG_GUI
                     GetDeviceInfoUI();
                 }), System.Windows.Threading.DispatcherPriority.Background);
            }
-            catch (Exception ex)
+            catch (Exception)
             {
                 txtConsole.Content = "Fail";
                 return;
@@ -358,7 +357,7 @@ namespace GHN_AT_PROG_GUI
                     CheckBox sfInfo = sender as CheckBox;
 
                     // Get command element
-                    string[] deviceSf = sfInfo.Name.ToString().Split('_');
+                    string[] deviceSf = sfInfo.Name.Split('_');
                     List<string> sn = new List<string> { SerialNumHeader[Int32.Parse(deviceSf[1])] };
                     List<int> ch = new List<int> { Int32.Parse(deviceSf[2]) };
                     string sfState;
@@ -391,7 +390,7 @@ namespace GHN_AT_PROG_GUI
                     OnSucessReceived();
                 }), System.Windows.Threading.DispatcherPriority.Background);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 OnFailReceived();
                 return;
@@ -431,7 +430,7 @@ namespace GHN_AT_PROG_GUI
                         }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 OnFailReceived();
             }
@@ -444,20 +443,20 @@ namespace GHN_AT_PROG_GUI
                 // is marshalled back with Invoke, and "Ready" returns 3 s later.
                 ThreadPool.QueueUserWorkItem(o =>
                 {
-                    this.Dispatcher.Invoke((Action)(() =>
+                    this.Dispatcher.Invoke(() =>
                     {
                         UpdateConsole("Success");
-                    }));
+                    });
 
                     Thread.Sleep(3000);
 
-                    this.Dispatcher.Invoke((Action)(() =>
+                    this.Dispatcher.Invoke(() =>
                     {
                         UpdateConsole("Ready");
-                    }));
+                    });
                 });
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 UpdateConsole("Fail");
                 return;
@@ -469,20 +468,20 @@ namespace GHN_AT_PROG_GUI
             {
                 ThreadPool.QueueUserWorkItem(o =>
                 {
-                    this.Dispatcher.Invoke((Action)(() =>
+                    this.Dispatcher.Invoke(() =>
                     {
                         UpdateConsole("Fail");
-                    }));
+                    });
 
                     Thread.Sleep(3000);
 
-                    this.Dispatcher.Invoke((Action)(() =>
+                    this.Dispatcher.Invoke(() =>
                     {
                         UpdateConsole("Ready");
-                    }));
+                    });
                 });
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 UpdateConsole("Fail");
                 return;
@@ -497,7 +496,7 @@ namespace GHN_AT_PROG_GUI
                 // so no "Busy" status is drawn first.
                 retValue = GetDeviceInfoUI();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 OnFailReceived();
             }
@@ -509,8 +508,8 @@ namespace GHN_AT_PROG_GUI
             {
                 // String old user ID
                 Button btnEditClickInfo = sender as Button;
-                string[] btnClickTag = btnEditClickInfo.Name.ToString().Split('_');
-                TextBlock tbDeviceNameObj = this.FindName("tbDeviceName_" + btnClickTag[1].ToString()) as TextBlock;
+                string[] btnClickTag = btnEditClickInfo.Name.Split('_');
+                TextBlock tbDeviceNameObj = this.FindName("tbDeviceName_" + btnClickTag[1]) as TextBlock;
                 // This relies on the label format "Device# <id>" set in GetDeviceInfoUI. Word 1 is
                 // the ID.
                 string[] readOldUserID = tbDeviceNameObj.Text.Split(' ');
@@ -525,7 +524,7 @@ namespace GHN_AT_PROG_GUI
                 if (dialogResult == "ok")
                 {
                     UpdateConsole("Busy");
-                    newUserID = newUserIDValue.ToString();
+                    newUserID = newUserIDValue;
                 }
                 
                 // OK with an empty box counts as a failure. newUserID is only filled after OK.
@@ -556,7 +555,7 @@ namespace GHN_AT_PROG_GUI
                     }), System.Windows.Threading.DispatcherPriority.Background);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 OnFailReceived();
                 return;
@@ -641,7 +640,7 @@ namespace GHN_AT_PROG_GUI
                     dialogResultTag = "cancel";
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 dialogResultTag = "";
             }
