@@ -27,7 +27,7 @@ namespace GHN_AT_PROG_GUI
         /// Field initializers cannot read instance fields, so MaxDevices has to be static for this
         /// size to compile.
         /// </summary>
-        string[] SerialNumHeader = new string[MaxDevices];
+        string[] UserIDNumHeader = new string[MaxDevices];
 
         public MainWindow()
         {
@@ -68,19 +68,19 @@ namespace GHN_AT_PROG_GUI
                 {
                     // Both edit buttons share one grid cell. The disabled one stands in until a
                     // device is found for this panel.
-                    Button editEnOptions = this.FindName("editEnableBtn_" + idx) as Button;
-                    Button editDisOptions = this.FindName("editDisableBtn_" + idx) as Button;
-                    editEnOptions.Visibility = Visibility.Hidden;
-                    editDisOptions.Visibility = Visibility.Visible;
+                    Button editEnButtons = this.FindName("editEnableBtn_" + idx) as Button;
+                    Button editDisButtons = this.FindName("editDisableBtn_" + idx) as Button;
+                    editEnButtons.Visibility = Visibility.Hidden;
+                    editDisButtons.Visibility = Visibility.Visible;
                     for (int jx = 1; jx <= MaxChannel; jx++)
                     {
                         // Each channel box gets the integers 1 to 100 and stays disabled until a
                         // refresh finds its device.
                         for (int kx = 1; kx <= MaxAttnValue; kx++)
                         {
-                            ComboBox deviceSts = this.FindName("cbo_" + idx + "_" + jx) as ComboBox;
-                            deviceSts.Items.Add(kx);
-                            deviceSts.IsEnabled = false;
+                            ComboBox attn = this.FindName("cbo_" + idx + "_" + jx) as ComboBox;
+                            attn.Items.Add(kx);
+                            attn.IsEnabled = false;
                             CheckBox slopeState = this.FindName("cb_" + idx + "_" + jx) as CheckBox;
                             slopeState.IsEnabled = false;
                         }
@@ -168,8 +168,8 @@ namespace GHN_AT_PROG_GUI
                     // SET UI. Only panels 0 to 8 are in the XAML, so devices past the ninth get none.
                     for (int idx = 0; idx < DeviceCount && idx < MaxDevices; idx++)
                     {
-                        TextBlock labelA = this.FindName("tb_" + idx) as TextBlock;
-                        TextBlock labelB = this.FindName("tbDeviceName_" + idx) as TextBlock;
+                        TextBlock devLbl = this.FindName("tb_" + idx) as TextBlock;
+                        TextBlock devName = this.FindName("tbDeviceName_" + idx) as TextBlock;
                         TextBlock attnLbl = this.FindName("tbSelAttn_" + idx) as TextBlock;
                         TextBlock sfLbl = this.FindName("tbSelSF_" + idx) as TextBlock;
                         ComboBox comboBox1 = this.FindName("cbo_" + idx + "_1") as ComboBox;
@@ -191,13 +191,13 @@ namespace GHN_AT_PROG_GUI
                             sfChx.IsEnabled = true;
                         }
                         // Panel idx is tied to deviceInfo[idx].
-                        SerialNumHeader[idx] = new string(deviceInfo[idx].userIDNum);
-                        labelA.Foreground = Brushes.Black;
+                        UserIDNumHeader[idx] = new string(deviceInfo[idx].userIDNum);
+                        devLbl.Foreground = Brushes.Black;
 
                         check1.Foreground = Brushes.Black;
                         check2.Foreground = Brushes.Black;
                         check3.Foreground = Brushes.Black;
-                        labelB.Text = "Device# " + SerialNumHeader[idx];
+                        devName.Text = "Device# " + UserIDNumHeader[idx];
                         attnLbl.Foreground = Brushes.DeepSkyBlue;
                         sfLbl.Foreground = Brushes.DeepSkyBlue;
                         // Selection matches by equality against the integers 1 to 100 added in
@@ -287,11 +287,11 @@ namespace GHN_AT_PROG_GUI
                         
                         // The device is addressed by the user ID stored for that panel by the last
                         // refresh or successful Edit, not by what the label currently shows.
-                        List<string> sn = new List<string> { SerialNumHeader[Int32.Parse(deviceAtten[1])] };
+                        List<string> userIDNums = new List<string> { UserIDNumHeader[Int32.Parse(deviceAtten[1])] };
                         List<int> ch = new List<int> { Int32.Parse(deviceAtten[2]) };
                         // Items are boxed ints, so ToString gives a plain number such as "25".
                         int attn = Int32.Parse(comboInfo.SelectedItem.ToString());
-                        retValue = dllClass.SetAttn(sn, ch, attn);
+                        retValue = dllClass.SetAttn(userIDNums, ch, attn);
                         if (retValue != DLL_LIB.ErrorCode.OK)
                         {
                             OnFailReceived();
@@ -358,7 +358,7 @@ namespace GHN_AT_PROG_GUI
 
                     // Get command element
                     string[] deviceSf = sfInfo.Name.Split('_');
-                    List<string> sn = new List<string> { SerialNumHeader[Int32.Parse(deviceSf[1])] };
+                    List<string> userIDNums = new List<string> { UserIDNumHeader[Int32.Parse(deviceSf[1])] };
                     List<int> ch = new List<int> { Int32.Parse(deviceSf[2]) };
                     string sfState;
                     // Click is raised after the check box has toggled, so IsChecked already holds
@@ -371,7 +371,7 @@ namespace GHN_AT_PROG_GUI
                     {
                         sfState = "off";
                     }
-                    retValue = dllClass.SetSlopeFilter(sn, ch, sfState);
+                    retValue = dllClass.SetSlopeFilter(userIDNums, ch, sfState);
                     if (retValue != DLL_LIB.ErrorCode.OK)
                     {
                         OnFailReceived();
@@ -547,7 +547,7 @@ namespace GHN_AT_PROG_GUI
                         {
                             // The label changes only after the device accepted the new ID.
                             tbDeviceNameObj.Text = "Device# " + newUserID;
-                            SerialNumHeader[Int32.Parse(btnClickTag[1])] = newUserID;
+                            UserIDNumHeader[Int32.Parse(btnClickTag[1])] = newUserID;
                             OnSucessReceived();
                             return;
                         }
